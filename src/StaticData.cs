@@ -1,0 +1,9 @@
+/*
+ * Declares StaticData, a class with no members.
+ */
+using UnityEngine;
+
+public class StaticData
+{
+   
+}
