@@ -165,9 +165,8 @@ public class GameFunctions
     [GameCommand()]
     public void SetNameColorRgb(int r, int g, int b)
     {
-        // Color takes components from 0 to 1, so any value of 1 or more gives full intensity; for
-        // example, 255,0,0 and 1,0,0 give the same red.
-        ds.dialogueContainer.nameText.color = new Color(r, g, b);
+        // The 0 to 255 values are scaled to Color's 0 to 1 range; for example, 255,128,0 gives orange.
+        ds.dialogueContainer.nameText.color = new Color(r / 255f, g / 255f, b / 255f);
     }
 
     [Preserve]

@@ -13,7 +13,7 @@ using UnityEngine;
 public class GameSettings
 {
     [Key(0)]
-    public List<SaveInfo> SaveInfos { get; set; }
+    public List<SaveInfo> SaveInfos { get; set; } = new List<SaveInfo>();
     // Path to the default settings file
     private static string DefaultSettingsPath => FilePaths.GetSettingsPath();
 

@@ -75,6 +75,9 @@ public class HomeScreenManager : MonoBehaviour
     
     [SerializeField]
     private GalleryManager galleryManager;
+
+    [SerializeField]
+    private string MessageUrlBase = "https://cdn.studio.example/messages/";
     void Awake()
     {
     }
@@ -130,7 +133,7 @@ public class HomeScreenManager : MonoBehaviour
         var ver = Application.version;
         // Dots become underscores, so version 1.2.3 requests 1_2_3.txt.
         var nVer = ver.Replace('.','_');
-        var url = "https://cdn.studio.example/messages/" + nVer + ".txt";
+        var url = MessageUrlBase + nVer + ".txt";
         StartCoroutine(GetMessage(url, (res) =>
         {
 
@@ -246,8 +249,7 @@ public class HomeScreenManager : MonoBehaviour
 
     public void OnLoadBtn()
     {
-
-
+        LoadSaveScreenRoot.SetActive(true);
     }
 
     public void OnGalleryBtn()

@@ -54,3 +54,14 @@ public class SpritePartInfoList
     public int CanvasHeight;
     public List<SpritePartInfo> Parts;
 }
+
+/// <summary>
+/// Where the parts of a partial sprite come from: the canvas they are laid out on and each part by its key.
+/// </summary>
+public interface ISpritePartsSource
+{
+    int GetCanvasHeight();
+    int GetCanvasWidth();
+    SpritePartBase GetPart(string key);
+    IEnumerable<string> Keys();
+}

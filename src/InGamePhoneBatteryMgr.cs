@@ -4,12 +4,11 @@ using UnityEngine.UI;
 public class InGamePhoneBatteryMgr : MonoBehaviour
 {
     /// <summary>
-    /// Color expects values from 0 to 1, so these defaults clamp to near white; the real colors
-    /// come from the serialized Inspector values.
+    /// Color expects values from 0 to 1, so the 0 to 255 components are divided by 255.
     /// </summary>
-    [SerializeField] private Color BatteryHighColor = new Color(113, 161, 85);
-    [SerializeField] private Color BatteryLowColor = new Color(224, 153, 61);
-    [SerializeField] private Color BatteryVeryLowColor = new Color(191, 63, 62);
+    [SerializeField] private Color BatteryHighColor = new Color(113 / 255f, 161 / 255f, 85 / 255f);
+    [SerializeField] private Color BatteryLowColor = new Color(224 / 255f, 153 / 255f, 61 / 255f);
+    [SerializeField] private Color BatteryVeryLowColor = new Color(191 / 255f, 63 / 255f, 62 / 255f);
 
     [SerializeField] private Slider BatterySlider;
     [SerializeField] private Image BatteryFillImage;

@@ -22,15 +22,14 @@ public class PNagivationHandler : MonoBehaviour
         }
 
         MenuButton.onClick.AddListener(MenuBtnClick);
-        // The second listener is added to MenuButton, so HomeButton never gets a handler.
-        MenuButton.onClick.AddListener(HomeBtnClick);
+        HomeButton.onClick.AddListener(HomeBtnClick);
         BackButton.onClick.AddListener(BackBtnClick);
 
     }
 
     void MenuBtnClick() { }
-    void HomeBtnClick() { }
-    void BackBtnClick() { }
+    void HomeBtnClick() { GoToPage(0); }
+    void BackBtnClick() { InGameCellphoneSystem.instance.ClosePhone(); }
 
     void Update()
     {

@@ -1,5 +1,7 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -13,6 +15,8 @@ public class SavePrefabMgr : MonoBehaviour
     private TMP_Text DateText;
     [SerializeField]
     private Button ItemButton;
+    [SerializeField]
+    private AssetReference MainGameScene;
     private string SaveGUID = string.Empty;
     public void SetSaveInfo(SaveInfo info)
     {
@@ -48,7 +52,16 @@ public class SavePrefabMgr : MonoBehaviour
     /// </summary>
     private async void OnItemClicked()
     {
-        await GameManager.instance.LoadGameDataAsync(FilePaths.GetSavePath(this.SaveGUID));
+        if (await GameManager.instance.LoadGameDataAsync(FilePaths.GetSavePath(this.SaveGUID)))
+        {
+            Addressables.LoadSceneAsync(MainGameScene, LoadSceneMode.Single, true).Completed += (op) =>
+            {
+                if (op.Status != UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded)
+                {
+                    Debug.LogException(op.Task.Exception);
+                }
+            };
+        }
 
 
 

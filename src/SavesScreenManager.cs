@@ -22,7 +22,6 @@ public class SavesScreenManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // This assumes SaveInfos is not null; fresh settings leave it unset.
         var listAssets = GameManager.instance.Settings.SaveInfos;
         foreach (var asset in listAssets)
         {

@@ -119,7 +119,15 @@ public class StoryManager : MonoBehaviour
             return RunCurrentLine();
         }
 
-        sp!.ExecuteLine(line);
+        var current = gameState.CurrentLine;
+        try
+        {
+            sp!.ExecuteLine(line);
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
 
         // Only say, append, waitinput, goto and displaychoice stop the run. Every other command
         // runs and then moves straight on to the next line in the same tap.
@@ -133,7 +141,9 @@ public class StoryManager : MonoBehaviour
             return RunCurrentLine();
         }
 
-        return true;
+        // A goto that jumped has already run its label's lines and advanced, so it asks for no
+        // further step.
+        return gameState.CurrentLine == current;
     }
 
     

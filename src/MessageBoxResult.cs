@@ -1,0 +1,8 @@
+/// <summary>
+/// The button a message box was closed with.
+/// </summary>
+public enum MessageBoxResult
+{
+    OK,
+    Cancel
+}
