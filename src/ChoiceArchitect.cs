@@ -16,16 +16,18 @@ public class ChoiceArchitect
 
     public void ShowChoiceMenu(ChoiceData choiceData)
     {
+        // The menu is shown first, so the new buttons' labels are found in an active hierarchy.
+        container.root.SetActive(true);
         ClearButtons();
         foreach (var item in choiceData.choiceItems)
         {
             var button = Object.Instantiate(container.buttonPrefab, container.buttonsParent.transform);
+            button.name = item.choiceItemKey;
             button.GetComponentInChildren<TMP_Text>().text = item.choiceText;
             string destination = item.destination;
             button.GetComponent<Button>().onClick.AddListener(() => Pick(destination));
         }
 
-        container.root.SetActive(true);
         InputManager.instance.BlockNext = true;
     }
 

@@ -57,7 +57,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+            !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 
         static void CopyFields(object source, object target, Dictionary<Object, Object> map)
         {

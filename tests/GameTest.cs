@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The game keeps singletons and one frame loop, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game through the player, as a user would, and drives it by the player's commands.</summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string Data = Directory.CreateTempSubdirectory("vn-test").FullName;
+    protected readonly List<string> Log = new();
+    readonly Action<LogType, string> onLog;
+
+    protected GameTest()
+    {
+        Runner.RealTime = false;
+        onLog = (type, message) => { lock (Log) Log.Add($"[{type}] {message}"); };
+        Debug.Logged += onLog;
+    }
+
+    /// <summary>No test reaches the fixed message host: the message URL points at this machine.</summary>
+    protected Options Options(string firstScene = "Loading") =>
+        new Options { DataDir = Data, FirstScene = firstScene, MessageUrl = "http://127.0.0.1:1/" };
+
+    protected void Start(Options options) => Boot.Start(options);
+
+    protected string Do(params string[] commands) => string.Concat(commands.Select(Commands.Execute));
+
+    protected string Screen() => Commands.Screen();
+
+    protected string Logged() { lock (Log) return string.Join("\n", Log); }
+
+    /// <summary>Runs frames until the condition holds, for at most some seconds of real time.</summary>
+    protected void Until(Func<bool> done, float seconds = 10)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < seconds) Runner.Frame();
+        Assert.True(done(), "timed out; log:\n" + Logged());
+    }
+
+    protected void Until(string onScreen, float seconds = 10) => Until(() => Screen().Contains(onScreen), seconds);
+
+    public void Dispose()
+    {
+        Debug.Logged -= onLog;
+        Directory.Delete(Data, true);
+    }
+}

@@ -1,0 +1,28 @@
+using System.IO;
+using Player;
+using Xunit;
+
+/// <summary>J1 and J23: the game's start and the file test scene.</summary>
+public class StartTests : GameTest
+{
+    [Fact]
+    public void TheStartUpScreenOpensTheHomeMenuForNoGameInProgress()
+    {
+        Start(Options());
+        Until("Background: raw image HomeScreen_Ready");
+        var screen = Screen();
+        Assert.StartsWith("== HomeScreen", screen);
+        foreach (var button in new[] { "StartBtn", "LoadBtn", "GalleryBtn", "SettingsBtn", "ExitBtn" })
+            Assert.Contains(button + ": image none, button", screen);
+        Assert.DoesNotContain("ContinueBtn", screen);
+    }
+
+    [Fact]
+    public void TheFileTestSceneLogsEveryLineOfItsAsset()
+    {
+        Start(Options("FileTest"));
+        Do("frames 2");
+        var lines = File.ReadAllText(Path.Combine(Build.AssetsDir, "Scripts", "startup.txt")).Split('\n');
+        Assert.Equal(lines, Log.FindAll(l => l.StartsWith("[Log] ")).ConvertAll(l => l.Substring(6)));
+    }
+}
