@@ -48,7 +48,7 @@ namespace UnityEngine
         /// <summary>Clears every object, scene and timer and installs the main-thread context on this thread.</summary>
         public static void Reset()
         {
-            foreach (var go in objects.ToList()) go.m_Destroyed = true;
+            foreach (var c in objects.SelectMany(g => g.AllComponents().Append<Object>(g)).ToList()) c.m_Destroyed = true;
             objects.Clear(); runs.Clear(); destroys.Clear(); scenes.Clear(); sceneLoads.Clear();
             DG.Tweening.DOTween.Clear(); AddressableAssets.Addressables.Reset(); QuitRequested = false; ActiveScene = "";
             Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0;

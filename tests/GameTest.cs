@@ -40,7 +40,7 @@ public abstract class GameTest : IDisposable
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!done() && clock.Elapsed.TotalSeconds < seconds) Runner.Frame();
-        Assert.True(done(), "timed out; log:\n" + Logged());
+        Assert.True(done(), "timed out; log:\n" + Logged() + "\n" + Screen());
     }
 
     protected void Until(string onScreen, float seconds = 10) => Until(() => Screen().Contains(onScreen), seconds);
