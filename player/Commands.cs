@@ -213,10 +213,10 @@ namespace Player
 
         static string Describe(Component c) => c switch
         {
-            TMP_Text t => $"text \"{t.VisibleText}\"" + (t.color != Color.white ? " " + Hex(t.color) : "") + (t.DrawnGlyphs() is string g ? " glyphs " + g : ""),
+            TMP_Text t => $"text \"{t.VisibleText?.Replace("\n", "\\n")}\"" + (t.color != Color.white ? " " + Hex(t.color) : "") + (t.DrawnGlyphs() is string g ? " glyphs " + g : ""),
             Image i => $"image {(i.sprite == null ? "none" : i.sprite.name)}" + (i.color != Color.white ? " " + Hex(i.color) : ""),
             RawImage r when r.texture is RenderTexture rt =>
-                $"render {rt.width}x{rt.height} [" + string.Join(", ", rt.Draws.Select(d => $"{d.texture.name} at ({d.dest.x:0.#},{d.dest.y:0.#}) {d.dest.width:0.#}x{d.dest.height:0.#}")) + "]",
+                $"render {rt.width}x{rt.height} [" + string.Join(", ", rt.Draws.Select(d => $"{d.texture.name} at ({d.dest.x + 0f:0.#},{d.dest.y + 0f:0.#}) {d.dest.width:0.#}x{d.dest.height:0.#}")) + "]",
             RawImage r => $"raw image {(r.texture == null ? "none" : r.texture.name)}",
             Slider s => $"slider {s.value:0.##}",
             CanvasGroup g => $"alpha {g.alpha:0.##}",
@@ -225,6 +225,9 @@ namespace Player
             Animator a => $"state {a.CurrentStateName}",
             Volume v => $"volume {(v.enabled ? "on" : "off")}" + (v.profile != null && v.profile.TryGet<ChromaticAberration>(out var ca)
                 ? $" chromatic aberration {(ca.active ? "on" : "off")} {ca.intensity.value:0.##}" : ""),
+            PartialSpriteManager p => $"size {p.GetComponent<RectTransform>().sizeDelta.x:0.#}x{p.GetComponent<RectTransform>().sizeDelta.y:0.#}",
+            Transform t => (t.localPosition == Vector3.zero ? "" : $"at ({t.localPosition.x:0.#},{t.localPosition.y:0.#})")
+                + (t.localScale == Vector3.one ? "" : $" scale ({t.localScale.x:0.##},{t.localScale.y:0.##})") is var s && s != "" ? s.Trim() : null,
             _ => null,
         };
     }
