@@ -21,7 +21,7 @@ public class TextArchitect
     private readonly TMP_Text tmpro;
     private Coroutine buildProcess;
 
-    public bool isBuilding => buildProcess != null;
+    public bool isBuilding { get; private set; }
 
     public TextArchitect(TMP_Text tmpro)
     {
@@ -58,6 +58,8 @@ public class TextArchitect
             tmpro.maxVisibleCharacters = tmpro.text.Length;
             return;
         }
+        // Set before the coroutine starts, since a short text is revealed within StartCoroutine itself.
+        isBuilding = true;
         buildProcess = tmpro.StartCoroutine(Typewriter());
     }
 
@@ -65,6 +67,7 @@ public class TextArchitect
     {
         if (buildProcess != null) tmpro.StopCoroutine(buildProcess);
         buildProcess = null;
+        isBuilding = false;
     }
 
     private IEnumerator Typewriter()
@@ -75,6 +78,6 @@ public class TextArchitect
             yield return null;
         }
         tmpro.maxVisibleCharacters = tmpro.text.Length;
-        buildProcess = null;
+        isBuilding = false;
     }
 }
