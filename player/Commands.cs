@@ -112,6 +112,7 @@ namespace Player
             word = Unquote(word);
             if (type == typeof(string)) return word;
             if (type.IsEnum) return Enum.Parse(type, word, true);
+            if (type.IsPrimitive) return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
             var n = word.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
             if (type == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1);
             if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);

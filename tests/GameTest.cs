@@ -33,6 +33,8 @@ public abstract class GameTest : IDisposable
 
     protected string Screen() => Commands.Screen();
 
+    protected static T Find<T>() => Engine.Roots.SelectMany(r => r.GetComponentsInChildren<T>(true)).First();
+
     protected string Logged() { lock (Log) return string.Join("\n", Log); }
 
     /// <summary>Runs frames until the condition holds, for at most some seconds of real time.</summary>

@@ -25,8 +25,6 @@ public class StoryTests : GameTest
         });
     }
 
-    static T Find<T>() => Engine.Roots.SelectMany(r => r.GetComponentsInChildren<T>(true)).First();
-
     string Dialogue => Screen().Split("DialogueText: text \"")[1].Split('"')[0];
 
     int Line => GameManager.instance.State.CurrentLine;
