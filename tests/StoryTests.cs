@@ -210,7 +210,8 @@ public class StoryTests : GameTest
         Assert.Equal("5", Dialogue);
         Do("key LeftArrow", "key LeftArrow", "key RightArrow");
         Assert.Equal(4, Line);
-        Do("key R", "wait 1");
+        Do("key R");
+        Until(() => Log.Count(l => l == "[Log] Running: Say(\"\", \"5\")") == 2);
         Assert.Equal("5", Dialogue);
         Assert.Equal(5, Line);
     }
