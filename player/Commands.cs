@@ -89,18 +89,15 @@ namespace Player
             return "";
         }
 
-        /// <summary>The components of a scene object, or the asset itself, whose type is named.</summary>
-        static object Target(string objectName, string typeName)
-        {
-            var asset = AssetDatabase.FindAssets("t:Object").Select(AssetDatabase.GUIDToAssetPath)
-                .Where(p => p == objectName || p.EndsWith("/" + objectName)).Select(p => AssetDatabase.LoadAssetAtPath<UnityEngine.Object>(p))
-                .FirstOrDefault(a => a != null && a.GetType().Name == typeName);
-            if (asset != null) return asset;
-            return AllObjects().Where(g => Named(g, objectName)).OrderBy(g => g.activeInHierarchy ? 0 : 1)
-                .SelectMany(g => g.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == g))
-                .FirstOrDefault(c => c.GetType().Name == typeName)
-                ?? throw new ArgumentException($"No {typeName} on '{objectName}'.");
-        }
+        /// <summary>The assets whose path ends in the name, then the components of the scene objects so named.</summary>
+        static IEnumerable<object> Targets(string name) =>
+            AssetDatabase.FindAssets("t:Object").Select(AssetDatabase.GUIDToAssetPath)
+                .Where(p => p == name || p.EndsWith("/" + name)).Select(p => (object)AssetDatabase.LoadAssetAtPath<UnityEngine.Object>(p))
+                .Concat(AllObjects().Where(g => Named(g, name)).OrderBy(g => g.activeInHierarchy ? 0 : 1)
+                    .SelectMany(g => g.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == g)));
+
+        static object Target(string name, string typeName) =>
+            Targets(name).FirstOrDefault(t => t.GetType().Name == typeName) ?? throw new ArgumentException($"No {typeName} on '{name}'.");
 
         static Type TypeNamed(string name) =>
             AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
@@ -152,19 +149,14 @@ namespace Player
             return method.ReturnType == typeof(void) ? "" : "=> " + Show(result) + "\n";
         }
 
+        /// <summary>An array parameter other than bytes takes a comma-separated list.</summary>
         static object ArgumentFor(string word, Type type)
         {
-            if (type.IsArray && !word.StartsWith("@"))
-                return Unquote(word).Split(',').Select(w => Convert(w, type.GetElementType())).ToArray() is var items
-                    ? ToArray(items, type.GetElementType()) : null;
-            return Convert(word, type);
-        }
-
-        static Array ToArray(object[] items, Type element)
-        {
-            var a = Array.CreateInstance(element, items.Length);
-            items.CopyTo(a, 0);
-            return a;
+            if (!type.IsArray || word.StartsWith("@")) return Convert(word, type);
+            var items = Unquote(word).Split(',');
+            var array = Array.CreateInstance(type.GetElementType(), items.Length);
+            for (int i = 0; i < items.Length; i++) array.SetValue(Convert(items[i], type.GetElementType()), i);
+            return array;
         }
 
         static string Show(object value) => value switch
@@ -181,11 +173,7 @@ namespace Player
         static string Menu(string objectName, string text)
         {
             text = Unquote(text);
-            var asset = AssetDatabase.FindAssets("t:Object").Select(AssetDatabase.GUIDToAssetPath)
-                .Where(p => p == objectName || p.EndsWith("/" + objectName)).Select(p => (object)AssetDatabase.LoadAssetAtPath<UnityEngine.Object>(p));
-            var targets = asset.Concat(AllObjects().Where(g => Named(g, objectName))
-                .SelectMany(g => g.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == g)));
-            foreach (var target in targets)
+            foreach (var target in Targets(objectName))
             {
                 var method = target.GetType().GetMethods(Members).FirstOrDefault(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == text);
                 if (method != null) { method.Invoke(target, null); return ""; }
@@ -210,7 +198,20 @@ namespace Player
             foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);
         }
 
-        static string Hex(Color c) => $"#{(Color32)c:X}" is var _ ? $"#{((Color32)c).r:X2}{((Color32)c).g:X2}{((Color32)c).b:X2}{(c.a < 1 ? ((Color32)c).a.ToString("X2") : "")}" : "";
+        /// <summary>Where an object was moved or scaled to, if it was.</summary>
+        static string Placement(Transform t)
+        {
+            var parts = new List<string>();
+            if (t.localPosition != Vector3.zero) parts.Add($"at ({t.localPosition.x:0.#},{t.localPosition.y:0.#})");
+            if (t.localScale != Vector3.one) parts.Add($"scale ({t.localScale.x:0.##},{t.localScale.y:0.##})");
+            return parts.Count == 0 ? null : string.Join(" ", parts);
+        }
+
+        static string Hex(Color c)
+        {
+            Color32 c32 = c;
+            return $"#{c32.r:X2}{c32.g:X2}{c32.b:X2}" + (c32.a < 255 ? $"{c32.a:X2}" : "");
+        }
 
         static string Describe(Component c) => c switch
         {
@@ -227,8 +228,7 @@ namespace Player
             Volume v => $"volume {(v.enabled ? "on" : "off")}" + (v.profile != null && v.profile.TryGet<ChromaticAberration>(out var ca)
                 ? $" chromatic aberration {(ca.active ? "on" : "off")} {ca.intensity.value:0.##}" : ""),
             PartialSpriteManager p => $"size {p.GetComponent<RectTransform>().sizeDelta.x:0.#}x{p.GetComponent<RectTransform>().sizeDelta.y:0.#}",
-            Transform t => (t.localPosition == Vector3.zero ? "" : $"at ({t.localPosition.x:0.#},{t.localPosition.y:0.#})")
-                + (t.localScale == Vector3.one ? "" : $" scale ({t.localScale.x:0.##},{t.localScale.y:0.##})") is var s && s != "" ? s.Trim() : null,
+            Transform t => Placement(t),
             _ => null,
         };
     }
