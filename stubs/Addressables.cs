@@ -18,8 +18,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         public long TotalBytes;
         public long DownloadedBytes;
-        public bool IsDone;
-        public float Percent => TotalBytes > 0 ? (float)DownloadedBytes / TotalBytes : IsDone ? 1 : 0;
     }
 
     public class AsyncOperationHandle
@@ -30,12 +28,11 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsDone { get; private set; }
         public AsyncOperationStatus Status { get; private set; }
-        public Exception OperationException { get; private set; }
         public Task Task => TaskCore;
         private protected virtual Task TaskCore => tcs.Task;
 
         public DownloadStatus GetDownloadStatus() =>
-            new DownloadStatus { TotalBytes = totalBytes, DownloadedBytes = downloadedBytes, IsDone = IsDone };
+            new DownloadStatus { TotalBytes = totalBytes, DownloadedBytes = downloadedBytes };
 
         /// <summary>A handler added after completion runs at once.</summary>
         public event Action<AsyncOperationHandle> Completed
@@ -49,7 +46,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
             IsDone = true;
             Status = error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
-            OperationException = error;
             Finish(error);
             Fire();
         }

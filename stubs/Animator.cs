@@ -16,8 +16,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [SerializeField] List<AnimatorStateInfo> m_States = new();
-        /// <summary>Stand-in only: the state played until the first CrossFade.</summary>
-        public string DefaultState;
+        /// <summary>The state played until the first CrossFade.</summary>
+        [SerializeField] string m_DefaultState;
         string current, previous;
         int changedFrame = -1;
 
@@ -26,11 +26,11 @@ namespace UnityEngine
         {
             m_States.RemoveAll(s => s.name == name);
             m_States.Add(new AnimatorStateInfo(name, length));
-            DefaultState ??= name;
+            m_DefaultState ??= name;
         }
 
         /// <summary>Stand-in only: the state GetCurrentAnimatorStateInfo reports now.</summary>
-        public string CurrentStateName => changedFrame == Time.frameCount ? previous : current ?? DefaultState;
+        public string CurrentStateName => changedFrame == Time.frameCount ? previous : current ?? m_DefaultState;
 
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
         {

@@ -50,8 +50,6 @@ namespace UnityEditor
     public static class EditorUtility
     {
         public static void SetDirty(Object target) => AssetDatabase.dirty.Add(target);
-        /// <summary>Stand-in only: marked dirty and not saved since.</summary>
-        public static bool IsDirty(Object target) => AssetDatabase.dirty.Contains(target);
     }
 
     [AttributeUsage(AttributeTargets.Method)] public sealed class InitializeOnLoadMethodAttribute : Attribute { }

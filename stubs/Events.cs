@@ -26,7 +26,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
         /// <summary>Removes the runtime listeners only; those wired in the scene stay.</summary>
         public void RemoveAllListeners() => runtime.Clear();
         internal void AddPersistentListener(UnityAction call) => persistent.Add(call);

@@ -146,7 +146,6 @@ namespace UnityEngine
             if (was != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, !was);
         }
 
-        public int GetSiblingIndex() => m_Parent?.children.IndexOf(this) ?? 0;
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
@@ -199,7 +198,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(r => r.root == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(r => r.handle == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(r => r.owner == this);
     }
 
     public class ScriptableObject : Object
