@@ -11,12 +11,6 @@ public class EffectsTests : GameTest
 {
     const string Room = "Assets/Art/Room/Room.asset", RoomParts = "Assets/Art/Room/RoomParts.asset";
 
-    void MainGame()
-    {
-        Start(Options("MainGame"));
-        Until(() => Logged().Contains("Running:"));
-    }
-
     [Fact]
     public void TheContextMenusRebuildTheAssetsWithPartsOrderedByZIndex()
     {
@@ -97,8 +91,7 @@ public class EffectsTests : GameTest
     [Fact]
     public void TheLogoBendsWithItsMiddleGlyphHighest()
     {
-        Start(Options());
-        Until("Background: raw image HomeScreen_Ready");
+        Home();
         var heights = Heights(Screen().Split("LogoText: text \"After the Rain\" glyphs ")[1].Split('\n')[0]);
         Assert.Equal(12, heights.Length);
         Assert.Equal(heights.Max(), heights[6]);
@@ -142,8 +135,7 @@ public class EffectsTests : GameTest
         Assert.DoesNotContain("MessageBoxRoot", Screen());
 
         File.Delete(Path.Combine(Data, "save.dat"));
-        Start(Options());
-        Until("Background: raw image HomeScreen_Ready");
+        Home();
         var box = Find<MessageBoxSpriteController>();
         box.gameObject.SetActive(true);
         var results = new List<MessageBoxResult>();

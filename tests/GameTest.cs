@@ -29,6 +29,33 @@ public abstract class GameTest : IDisposable
 
     protected void Start(Options options) => Boot.Start(options);
 
+    /// <summary>Starts at the home screen and waits until its menu is ready.</summary>
+    protected void Home(Options options = null)
+    {
+        Start(options ?? Options());
+        Until("Background: raw image HomeScreen_Ready");
+    }
+
+    protected bool OverlaySeen;
+
+    /// <summary>Opens the main scene, on the given startup script if any, until its first line ran.</summary>
+    protected void MainGame(params string[] story)
+    {
+        var options = Options("MainGame");
+        if (story.Length > 0)
+        {
+            options.ScriptsDir = Directory.CreateDirectory(Path.Combine(Data, "scripts")).FullName;
+            File.WriteAllLines(Path.Combine(options.ScriptsDir, "startup.txt"), story);
+        }
+        Start(options);
+        Until(() =>
+        {
+            var screen = Screen();
+            OverlaySeen |= screen.Contains("LoadingDescription: text \"Loading Script... (");
+            return Logged().Contains("Running:") && !screen.Contains("LoadingScreenRoot");
+        });
+    }
+
     protected string Do(params string[] commands) => string.Concat(commands.Select(Commands.Execute));
 
     protected string Screen() => Commands.Screen();

@@ -12,12 +12,6 @@ using Xunit;
 /// <summary>J1 and J3 to J6: the start-up screen, the home menu, the version message, the gallery and the save list.</summary>
 public class HomeTests : GameTest
 {
-    void Home(Options options)
-    {
-        Start(options);
-        Until("Background: raw image HomeScreen_Ready");
-    }
-
     void SaveState(string file, int line) =>
         File.WriteAllBytes(Path.Combine(Data, file), MessagePackSerializer.Serialize(new GameState { CurrentScript = "startup", CurrentLine = line }));
 
@@ -70,12 +64,12 @@ public class HomeTests : GameTest
     [Fact]
     public void WithNoGameInProgressStartOpensTheStoryAndExitQuits()
     {
-        Home(Options());
+        Home();
         Do("click StartBtn");
         Until("DialogueText: text \"The rain had not stopped for three days.\"");
         Assert.Equal("startup", GameManager.instance.State.CurrentScript);
 
-        Home(Options());
+        Home();
         Do("click ExitBtn");
         Assert.True(Engine.QuitRequested);
     }
@@ -84,12 +78,12 @@ public class HomeTests : GameTest
     public void WithAGameInProgressContinueResumesAndNewGameStartsOver()
     {
         SaveState("save.dat", 5);
-        Home(Options());
+        Home();
         Assert.DoesNotContain("StartBtn", Screen());
         Do("click ContinueBtn");
         Until("DialogueText: text \"You finally came.\"");
 
-        Home(Options());
+        Home();
         Do("click NewGameBtn");
         Until("DialogueText: text \"The rain had not stopped for three days.\"");
     }
@@ -147,7 +141,7 @@ public class HomeTests : GameTest
     [Fact]
     public void TheGalleryFadesInOneImagePerSpriteAndCloses()
     {
-        Home(Options());
+        Home();
         Do("click GalleryBtn", "frames 1");
         Assert.Matches(@"Gallery: alpha 0\.\d+\n    GalleryContent\n      Image_0: image CG_Rain\n      Image_1: image CG_Window\n      Image_2: image CG_Lamp\n", Screen());
         Do("wait 0.6");
@@ -159,7 +153,7 @@ public class HomeTests : GameTest
     [Fact]
     public void TheSaveListShowsTheSettingsSavesAndAClickResumesOne()
     {
-        Home(Options());
+        Home();
         Do("click LoadBtn", "frames 1");
         Assert.Contains("SaveScreen\n    Content\n  GalleryManager", Screen());
 
@@ -168,7 +162,7 @@ public class HomeTests : GameTest
         settings.SaveInfos.Add(new SaveInfo { SaveName = "Before the choice", SaveDateTime = new DateTime(2026, 12, 1, 21, 5, 9), GUID = "a1" });
         settings.SaveInfos.Add(new SaveInfo { SaveName = "Later", SaveDateTime = new DateTime(2026, 12, 2, 8, 30, 0), GUID = "b2" });
         File.WriteAllBytes(Path.Combine(Data, "settings.dat"), MessagePackSerializer.Serialize(settings));
-        Home(Options());
+        Home();
         Do("click LoadBtn", "frames 2");
         var screen = Screen();
         Assert.Contains("Name: text \"Before the choice\"\n        Date: text \"2026/12/01 21:05:09\"", screen);

@@ -4,18 +4,6 @@ using Xunit;
 /// <summary>J14 to J16: the in-game phone in the main scene.</summary>
 public class PhoneTests : GameTest
 {
-    void MainGame(params string[] story)
-    {
-        var options = Options("MainGame");
-        if (story.Length > 0)
-        {
-            options.ScriptsDir = Directory.CreateDirectory(Path.Combine(Data, "scripts")).FullName;
-            File.WriteAllLines(Path.Combine(options.ScriptsDir, "startup.txt"), story);
-        }
-        Start(options);
-        Until(() => Logged().Contains("Running:"));
-    }
-
     const string Alert = "PopupAlert(Clone): image none\n      AlertText: text \"";
 
     string Pages => Screen().Split("        Pager\n")[1].Split("\n")[0].Trim();

@@ -8,8 +8,7 @@ public class StartTests : GameTest
     [Fact]
     public void TheStartUpScreenOpensTheHomeMenuForNoGameInProgress()
     {
-        Start(Options());
-        Until("Background: raw image HomeScreen_Ready");
+        Home();
         var screen = Screen();
         Assert.StartsWith("== HomeScreen", screen);
         foreach (var button in new[] { "StartBtn", "LoadBtn", "GalleryBtn", "SettingsBtn", "ExitBtn" })

@@ -7,24 +7,6 @@ using Xunit;
 /// <summary>J7 to J13: the story in the main scene, from each test's own startup script.</summary>
 public class StoryTests : GameTest
 {
-    bool overlaySeen;
-
-    /// <summary>Writes the startup script and opens the main scene on it, until its first line ran.</summary>
-    void Story(params string[] lines)
-    {
-        var scripts = Directory.CreateDirectory(Path.Combine(Data, "scripts")).FullName;
-        File.WriteAllLines(Path.Combine(scripts, "startup.txt"), lines);
-        var options = Options("MainGame");
-        options.ScriptsDir = scripts;
-        Start(options);
-        Until(() =>
-        {
-            var screen = Screen();
-            overlaySeen |= screen.Contains("LoadingDescription: text \"Loading Script... (");
-            return Logged().Contains("Running:") && !screen.Contains("LoadingScreenRoot");
-        });
-    }
-
     string Dialogue => Screen().Split("DialogueText: text \"")[1].Split('"')[0];
 
     int Line => GameManager.instance.State.CurrentLine;
@@ -64,8 +46,8 @@ public class StoryTests : GameTest
     [Fact]
     public void TheStoryRunsLineByLineOnTapsAndSpace()
     {
-        Story(Tale);
-        Assert.True(overlaySeen);
+        MainGame(Tale);
+        Assert.True(OverlaySeen);
         Do("wait 1");
         Assert.Equal("First line.", Dialogue);
         Assert.Contains("NamePlate: alpha 0\n", Screen());
@@ -86,7 +68,7 @@ public class StoryTests : GameTest
     [Fact]
     public void ParsingSkipsCommentsAndBlankLinesAndIndexesLabels()
     {
-        Story(Tale);
+        MainGame(Tale);
         Assert.Equal(Tale.Where(l => l != "" && !l.StartsWith("//")), Find<StoryManager>().GetCurrentScriptLinesCache);
         Assert.Equal(new[] { ("start", 1), ("ask", 9), ("left", 16), ("right", 19), ("end", 21) },
             GameManager.instance.State.Labels.Select(p => (p.Key, p.Value)).OrderBy(p => p.Item2));
@@ -95,7 +77,7 @@ public class StoryTests : GameTest
     [Fact]
     public void AChoiceShowsOneButtonPerItemBlocksTapsAndJumps()
     {
-        Story(Tale);
+        MainGame(Tale);
         Do("click SkipButton", "wait 1");
         var screen = Screen();
         Assert.Contains("ChoiceButtons\n      a: image none, button\n        Label: text \"Left\"\n      b: image none, button\n        Label: text \"Right\"\n  ChoiceSystem", screen);
@@ -110,7 +92,7 @@ public class StoryTests : GameTest
     [Fact]
     public void AGotoLandsOnTheLabelsFirstLineAndStepsNoFurther()
     {
-        Story(Tale);
+        MainGame(Tale);
         Do("click SkipButton", "wait 1", "click a", "wait 1");
         Assert.Equal("Went left.", Dialogue);
         Tap();
@@ -122,7 +104,7 @@ public class StoryTests : GameTest
     [Fact]
     public void AFirstTapWhileTypingHurriesAndTheNextCompletes()
     {
-        Story("Say(\"\", \"" + new string('a', 400) + "\")");
+        MainGame("Say(\"\", \"" + new string('a', 400) + "\")");
         int before = Dialogue.Length;
         Do("frames 2");
         Assert.Equal(before + 2, Dialogue.Length);
@@ -135,7 +117,7 @@ public class StoryTests : GameTest
     [Fact]
     public void BackgroundsAndCharactersFollowTheirCommands()
     {
-        Story("SetBackground(\"Room\", \"night\")", "ShowCharacter(\"Hana\", \"sad\", -200, -100, 0.5)",
+        MainGame("SetBackground(\"Room\", \"night\")", "ShowCharacter(\"Hana\", \"sad\", -200, -100, 0.5)",
             "ShowCharacter(\"Ghost\", \"sad\", 0, 0, 0.5)", "SetBackground(\"Attic\", \"day\")",
             "MoveCharacterToPos(\"Hana\", 300, -50, 0.5)", "SetCharacterScale(\"Hana\", 1.5, 1.5)",
             "SetCharacterSize(\"Hana\", 500, 900)", "SetCharacterUIIndexToBottom(\"Hana\")", "Say(\"\", \"Look.\")",
@@ -155,14 +137,14 @@ public class StoryTests : GameTest
     {
         File.WriteAllBytes(Path.Combine(Data, "save.dat"), MessagePackSerializer.Serialize(
             new GameState { CurrentScript = "startup", LastBackground = ("Room", "night") }));
-        Story("Say(\"\", \"Back again.\")");
+        MainGame("Say(\"\", \"Back again.\")");
         Assert.Contains("Background_Room: render 1920x1080 [wall at (0,300) 1920x780, window at (700,200) 500x400, lamp at (1500,300) 200x500]", Screen());
     }
 
     [Fact]
     public void AudioPlaysAndStops()
     {
-        Story("PlayAudio(\"rain\")", "PlayAudio(\"thunder\")", "Say(\"\", \"Listen.\")", "StopAudio()", "Say(\"\", \"Quiet.\")");
+        MainGame("PlayAudio(\"rain\")", "PlayAudio(\"thunder\")", "Say(\"\", \"Listen.\")", "StopAudio()", "Say(\"\", \"Quiet.\")");
         Assert.Contains("AudioManager: playing rain", Screen());
         Assert.Contains("[Error] Could not find the requested audio clip thunder", Logged());
         Tap();
@@ -172,7 +154,7 @@ public class StoryTests : GameTest
     [Fact]
     public void TheDialogueBoxFadesAndTheHistoryShowsAndCloses()
     {
-        Story("SetNameColorRgb(255, 128, 0)", "Say(\"Hana\", \"Hi.\")", "HideDialogueBox()", "WaitInput()",
+        MainGame("SetNameColorRgb(255, 128, 0)", "Say(\"Hana\", \"Hi.\")", "HideDialogueBox()", "WaitInput()",
             "UnHideDialogueBox()", "ClearDialogueHistory()", "Say(\"\", \"Fresh.\")");
         Do("wait 1", "click HistoryButton", "wait 0.6");
         Assert.Contains("NameText: text \"Hana\" #FF8000", Screen());
@@ -190,7 +172,7 @@ public class StoryTests : GameTest
     [Fact]
     public void XSavesWithTheLineSteppedBackAndReturnsHome()
     {
-        Story(Tale);
+        MainGame(Tale);
         Tap();
         Assert.Equal("Second line.", Dialogue);
         int line = Line;
@@ -203,7 +185,7 @@ public class StoryTests : GameTest
     [Fact]
     public void AutoTapsUntilAManualTapAndTheKeysMoveAndReload()
     {
-        Story(Enumerable.Range(1, 20).Select(i => $"Say(\"\", \"{i}\")").ToArray());
+        MainGame(Enumerable.Range(1, 20).Select(i => $"Say(\"\", \"{i}\")").ToArray());
         Do("click AutoButton", "wait 0.5");
         Assert.Equal("4", Dialogue);
         Do("click TapArea", "wait 1");
@@ -219,7 +201,7 @@ public class StoryTests : GameTest
     [Fact]
     public void AnAlertShowsItsTextUntilItsTimeout()
     {
-        Story("DisplayAlert(\"The phone is ringing.\", 1.5)", "Say(\"\", \"Ring.\")");
+        MainGame("DisplayAlert(\"The phone is ringing.\", 1.5)", "Say(\"\", \"Ring.\")");
         Assert.Contains("PopupAlert(Clone): image none\n      AlertText: text \"The phone is ringing.\"", Screen());
         Do("wait 1.6");
         Assert.DoesNotContain("PopupAlert", Screen());
