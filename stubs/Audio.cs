@@ -3,13 +3,8 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int frequency { get; private set; }
-        /// <summary>In seconds.</summary>
-        public float length => frequency == 0 ? 0 : (float)samples / frequency;
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
+            new AudioClip { name = name };
     }
 
     public class AudioSource : Behaviour

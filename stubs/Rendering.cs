@@ -38,12 +38,10 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        /// <summary>In pixels from the rect's corner, as Unity reports it.</summary>
-        public Vector2 pivot { get; private set; }
 
-        /// <summary>The pivot is given normalized (0 to 1 across the rect).</summary>
+        /// <summary>Nothing here draws around a pivot, so only the texture and rect are kept.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+            new Sprite { texture = texture, rect = rect };
     }
 
     public class RenderTexture : Texture
