@@ -30,6 +30,11 @@ public class BackgroundSystem : MonoBehaviour
             Debug.LogError("Background " + name + " was not found.");
             return;
         }
+        if (!background.SpriteObject.GetAllkeys().Contains(state))
+        {
+            Debug.LogError("Background state " + state + " of " + name + " was not found.");
+            return;
+        }
 
         foreach (var other in Backgrounds)
         {

@@ -50,14 +50,15 @@ public class CommandInvoker
     }
 
     /// <summary>
-    /// The arguments must match the method's parameter count and types, or reflection throws.
+    /// Trailing parameters that have defaults may be left out; the given arguments must match the
+    /// parameters' types, or reflection throws.
     /// </summary>
     public void Invoke(string commandName, params object[] args)
     {
         if (!_commands.TryGetValue(commandName, out var method))
             throw new Exception($"Command '{commandName}' not found.");
 
-        method.Invoke(_target, args);
+        method.Invoke(_target, WithDefaults(method, args));
     }
 
     public async Task InvokeAsync(string commandName, params object[] args)
@@ -67,8 +68,23 @@ public class CommandInvoker
 
         // A void or synchronous method yields a result that is not a Task, so the call finishes
         // right away.
-        var result = method.Invoke(_target, args);
+        var result = method.Invoke(_target, WithDefaults(method, args));
         if (result is Task task)
             await task;
+    }
+
+    /// <summary>
+    /// Fills the parameters left out at the end with Type.Missing, which takes a parameter's
+    /// default; one without a default still throws.
+    /// </summary>
+    private static object[] WithDefaults(MethodInfo method, object[] args)
+    {
+        int count = method.GetParameters().Length;
+        if (args.Length >= count)
+            return args;
+        var all = new object[count];
+        Array.Fill(all, Type.Missing);
+        args.CopyTo(all, 0);
+        return all;
     }
 }

@@ -29,10 +29,7 @@ public class PDateManager : MonoBehaviour
         UpdateDateText(m_TimeInHours);
     }
 
-    /// <summary>
-    /// The long is passed as a float, so hour counts above 2^24 lose precision.
-    /// </summary>
-    private void UpdateDateText(float Hours)
+    private void UpdateDateText(long Hours)
     {
         DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         // Add the time in hours to the epoch

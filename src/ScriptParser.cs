@@ -7,10 +7,10 @@ public class ScriptParser
 {
     private readonly CommandInvoker _invoker;
     /// <summary>
-    /// Only the first name(args) on the line is used; the lazy match ends at the first ')', so a
-    /// ')' inside a quoted argument cuts the arguments short.
+    /// Only the first name(args) on the line is used; the match ends at the first ')' outside a
+    /// quoted argument.
     /// </summary>
-    private readonly Regex _cmdRegex = new Regex(@"(\w+)\((.*?)\)");
+    private readonly Regex _cmdRegex = new Regex(@"(\w+)\(((?:""(?:\\.|[^""\\])*""|[^"")])*)\)");
 
     public ScriptParser(CommandInvoker invoker)
     {
@@ -40,8 +40,10 @@ public class ScriptParser
                 argList.Add(f);
             else if (bool.TryParse(token, out bool b))
                 argList.Add(b);
+            else if (token.Length > 1 && token[0] == '"' && token[^1] == '"')
+                argList.Add(token[1..^1]);
             else
-                argList.Add(token.Trim('"'));
+                argList.Add(token);
         }
 
         _invoker.Invoke(cmdName, argList.ToArray());

@@ -108,7 +108,9 @@ public class StoryManager : MonoBehaviour
     // Returns true if current line should increment after executing function
     bool RunCurrentLine()
     {
-        // There is no bounds check, so a CurrentLine past the end of the script throws here.
+        // A line past the end of the script does nothing.
+        if (gameState.CurrentLine >= CurrentScriptLinesCache!.Count)
+            return false;
         var line = CurrentScriptLinesCache![gameState.CurrentLine];
         Debug.Log($"Running: {line}");
 

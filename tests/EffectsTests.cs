@@ -107,9 +107,9 @@ public class EffectsTests : GameTest
         Start(Options("MainGame"));
         Until("LoadingDialogue: text");
         var first = Screen().Split("LoadingDialogue: ")[1].Split('\n')[0];
+        Until(() => Logged().Contains("[Error] Startup script 'missing' not found!"));
         Do("wait 1");
         var second = Screen().Split("LoadingDialogue: ")[1].Split('\n')[0];
-        Assert.Contains("[Error] Startup script 'missing' not found!", Logged());
         Assert.NotEqual(first, second);
         Assert.DoesNotContain("text \"Nobody wants something defective.\"", second);
         Assert.All(Regex.Matches(second, @"#([0-9A-F]{6})\)"), m => Assert.Contains(m.Groups[1].Value, "FF0000 000000 FFFFFF 808080"));

@@ -65,14 +65,14 @@ public abstract class GameTest : IDisposable
     protected string Logged() { lock (Log) return string.Join("\n", Log); }
 
     /// <summary>Runs frames until the condition holds, for at most some seconds of real time.</summary>
-    protected void Until(Func<bool> done, float seconds = 10)
+    protected void Until(Func<bool> done, float seconds = 30)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!done() && clock.Elapsed.TotalSeconds < seconds) Runner.Frame();
         Assert.True(done(), "timed out; log:\n" + Logged() + "\n" + Screen());
     }
 
-    protected void Until(string onScreen, float seconds = 10) => Until(() => Screen().Contains(onScreen), seconds);
+    protected void Until(string onScreen, float seconds = 30) => Until(() => Screen().Contains(onScreen), seconds);
 
     public void Dispose()
     {

@@ -91,5 +91,7 @@ public class PhoneTests : GameTest
         Assert.Contains("TopClockText: text \"01:02\"", Screen());
         Assert.Contains("LockScreenClockText: text \"01:02\"", Screen());
         Assert.Contains("DateText: text \"Fri 04 Oct\"", Screen());
+        Do("set Date PDateManager.TimeInHours 70000005");
+        Assert.Contains("DateText: text \"Mon 25 Jul\"", Screen());
     }
 }

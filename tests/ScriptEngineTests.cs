@@ -12,6 +12,7 @@ public class ScriptEngineTests
         public readonly List<object> Calls = new();
         [GameCommand] public void Say(string name, string text) => Calls.AddRange(new object[] { name, text });
         [GameCommand("Mix")] public void Anything(int i, float f, bool b) => Calls.AddRange(new object[] { i, f, b });
+        [GameCommand] public void Wait(string what, float seconds = 2f) => Calls.AddRange(new object[] { what, seconds });
         [GameCommand] public async Task Sleep(int ms) { await Task.Delay(ms); Calls.Add("slept"); }
         public void NotACommand() { }
     }
@@ -32,6 +33,14 @@ public class ScriptEngineTests
     {
         parser.ExecuteScript(new[] { "Say(\"Hana\", \"She said \\\"hi, you\\\"\\nthen left\")", "", "Mix(3, 2.5, true)" });
         Assert.Equal(new object[] { "Hana", "She said \"hi, you\"\nthen left", 3, 2.5f, true }, target.Calls);
+    }
+
+    [Fact]
+    public void QuotedParenthesesAndEndQuotesStayAndLeftOutDefaultsAreTaken()
+    {
+        parser.ExecuteScript(new[] { "Say(\"Hana\", \"I (think) so.\") Say(\"\", \"unused\")", "Say(\"\", \"\\\"Hi!\\\" she said, \\\"bye\\\"\")", "Wait(\"rain\")" });
+        Assert.Equal(new object[] { "Hana", "I (think) so.", "", "\"Hi!\" she said, \"bye\"", "rain", 2f }, target.Calls);
+        Assert.Throws<ArgumentException>(() => parser.ExecuteLine("Mix(3)"));
     }
 
     [Fact]

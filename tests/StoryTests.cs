@@ -121,7 +121,7 @@ public class StoryTests : GameTest
             "ShowCharacter(\"Ghost\", \"sad\", 0, 0, 0.5)", "SetBackground(\"Attic\", \"day\")",
             "MoveCharacterToPos(\"Hana\", 300, -50, 0.5)", "SetCharacterScale(\"Hana\", 1.5, 1.5)",
             "SetCharacterSize(\"Hana\", 500, 900)", "SetCharacterUIIndexToBottom(\"Hana\")", "Say(\"\", \"Look.\")",
-            "HideCharacter(\"Hana\", 0.5)", "Say(\"\", \"Gone.\")");
+            "HideCharacter(\"Hana\")", "Say(\"\", \"Gone.\")");
         Do("wait 1");
         var screen = Screen();
         Assert.Contains("Background_Room: render 1920x1080 [wall at (0,300) 1920x780, window at (700,200) 500x400, lamp at (1500,300) 200x500]", screen);
@@ -139,6 +139,20 @@ public class StoryTests : GameTest
             new GameState { CurrentScript = "startup", LastBackground = ("Room", "night") }));
         MainGame("Say(\"\", \"Back again.\")");
         Assert.Contains("Background_Room: render 1920x1080 [wall at (0,300) 1920x780, window at (700,200) 500x400, lamp at (1500,300) 200x500]", Screen());
+    }
+
+    [Fact]
+    public void AnUnknownBackgroundStateAndTapsPastTheEndLeaveContinueWorking()
+    {
+        MainGame("SetBackground(\"Room\", \"dusk\")", "Say(\"\", \"Only line.\")");
+        Assert.Contains("[Error] Background state dusk of Room was not found.", Logged());
+        Tap();
+        Tap();
+        Assert.DoesNotContain("[Exception]", Logged());
+        Do("click XButton");
+        Until("Background: raw image HomeScreen_Ready");
+        Do("click ContinueBtn");
+        Until("DialogueText: text \"Only line.\"");
     }
 
     [Fact]
