@@ -41,7 +41,15 @@ public class GalleryManager : MonoBehaviour
         {
             for (int i = 0; i < ImageObjects.Count; i++)
             {
-                Destroy(ImageObjects[i]);
+                // Destroy is refused in edit mode, where OnValidate rebuilds the children.
+                if (Application.isPlaying)
+                {
+                    Destroy(ImageObjects[i]);
+                }
+                else
+                {
+                    DestroyImmediate(ImageObjects[i]);
+                }
             }
             ImageObjects.Clear();
 

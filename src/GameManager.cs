@@ -113,6 +113,8 @@ public class GameManager : MonoBehaviour
         catch (Exception ex)
         {
             Debug.LogException(ex);
+            // A State from an earlier load is kept, but this load failed.
+            return false;
         }
         return State != null;
     }

@@ -184,8 +184,8 @@ public class HomeScreenManager : MonoBehaviour
             this.LoadingBarRootGameObject.SetActive(false);
         }
 
-        // This assumes State is not null; a failed load leaves it null.
-        if (string.IsNullOrWhiteSpace(GameManager.instance.State.CurrentScript))
+        // A failed load leaves State null, which shows the menu for no game in progress.
+        if (string.IsNullOrWhiteSpace(GameManager.instance.State?.CurrentScript))
         {
             ShowHomeScreenButtons(false);
         }
@@ -231,7 +231,7 @@ public class HomeScreenManager : MonoBehaviour
             // On failure only the exception is logged, and the menu stays as it is.
             if (op.Status != UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded)
             {
-                Debug.LogException(op.Task.Exception);
+                Debug.LogException(op.OperationException);
             }
         };
     }
@@ -242,7 +242,7 @@ public class HomeScreenManager : MonoBehaviour
         {
             if (op.Status != UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded)
             {
-                Debug.LogException(op.Task.Exception);
+                Debug.LogException(op.OperationException);
             }
         };
     }

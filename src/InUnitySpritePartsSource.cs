@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "InUnitySpriteSource", menuName = "Scriptable Objects/InUnitySpriteSource")]
@@ -42,6 +44,7 @@ public class InUnitySpritePartsSource : ScriptableObject, ISpritePartsSource
             RebuildDictionary();
     }
 
+#if UNITY_EDITOR
     /// <summary>
     /// After each editor domain reload, every asset of this type is found and its lookup is
     /// rebuilt.
@@ -80,14 +83,17 @@ public class InUnitySpritePartsSource : ScriptableObject, ISpritePartsSource
         EditorUtility.SetDirty(this); // ensures Unity saves the updated asset
         AssetDatabase.SaveAssets();
     }
+#endif
 
     [ContextMenu("Re-Enumerate Parts")]
     public void ReEnumerateParts()
     {
         EnumerateParts();
         Debug.Log($"[InUnitySpritePartsSource] Enumerated {Parts.Count} parts from metadata.");
+#if UNITY_EDITOR
         EditorUtility.SetDirty(this); // ensures Unity saves the updated asset
         AssetDatabase.SaveAssets();
+#endif
     }
 
     private void OnValidate()

@@ -18,6 +18,7 @@ class InputManager : MonoBehaviour
     private SynchronizationContext unityContext;
 
     bool AutoSkip;
+    Coroutine autoCoroutine;
 
     public static InputManager instance;
 
@@ -78,14 +79,13 @@ class InputManager : MonoBehaviour
         if (AutoSkip)
         {
             AutoSkip = false;
-            // This passes a new iterator rather than the running one, so it does not stop the
-            // loop. The loop ends because it checks AutoSkip, which was set false just above.
-            StopCoroutine(AutoCoroutine());
+            // The running loop is stopped, so turning auto on again at once starts only one loop.
+            StopCoroutine(autoCoroutine);
         }
         else
         {
             AutoSkip = true;
-            StartCoroutine(AutoCoroutine());
+            autoCoroutine = StartCoroutine(AutoCoroutine());
         }
     }
 
@@ -206,6 +206,7 @@ class InputManager : MonoBehaviour
         if (AutoSkip)
         {
             AutoSkip = false;
+            StopCoroutine(autoCoroutine);
         }
 
         if (!BlockNext)

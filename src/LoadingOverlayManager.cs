@@ -28,6 +28,7 @@ public class LoadingOverlayManager : MonoBehaviour
     [SerializeField] private TMP_Text LoadingScreenDialogueNameTmpro;
     [SerializeField] private Slider LoadingProgressSlider;
     [SerializeField] private CanvasGroup LoadingProgressbarCanvasGroup;
+    private Tween LoadingProgressbarTween;
     
     public void UpdateLoadingInfo(LoadingOverlay_Info LI)
     {
@@ -63,13 +64,15 @@ public class LoadingOverlayManager : MonoBehaviour
     void HideLoadingProgressbar()
     {
         // The slider is reset only once the fade-out has finished, so the bar doesn't visibly drop
-        // back to empty.
-        DOTween.To(() => LoadingProgressbarCanvasGroup.alpha, (x) => LoadingProgressbarCanvasGroup.alpha = x, 0f, 0.3f).onComplete += () => LoadingProgressSlider.value = 0;
+        // back to empty. A fade still running is killed first, so only the latest one plays.
+        LoadingProgressbarTween?.Kill();
+        LoadingProgressbarTween = DOTween.To(() => LoadingProgressbarCanvasGroup.alpha, (x) => LoadingProgressbarCanvasGroup.alpha = x, 0f, 0.3f).OnComplete(() => LoadingProgressSlider.value = 0);
     }
 
     void ShowLoadingProgressbar()
     {
-        DOTween.To(() => LoadingProgressbarCanvasGroup.alpha, (x) => LoadingProgressbarCanvasGroup.alpha = x, 1f, 0.3f);
+        LoadingProgressbarTween?.Kill();
+        LoadingProgressbarTween = DOTween.To(() => LoadingProgressbarCanvasGroup.alpha, (x) => LoadingProgressbarCanvasGroup.alpha = x, 1f, 0.3f);
     }
 
     public void ShowLoadingScreen()

@@ -144,6 +144,7 @@ public class LoadingSceneController : MonoBehaviour
         AsyncOperationHandle<long> sizeH = Addressables.GetDownloadSizeAsync(EssentialsLabelReference.RuntimeKey);
         await sizeH.Task;
         long totalBytes = sizeH.Result;
+        Addressables.Release(sizeH);
 
         // With nothing to download, the method returns early and the bar stays hidden.
         if (totalBytes <= 0) return 0;
@@ -172,7 +173,9 @@ public class LoadingSceneController : MonoBehaviour
             await Task.Yield();
         }
         // A failed download throws; Start's catch logs it, and the game data is never loaded.
-        if (dl.Status != AsyncOperationStatus.Succeeded)
+        var dlStatus = dl.Status;
+        Addressables.Release(dl);
+        if (dlStatus != AsyncOperationStatus.Succeeded)
         {
             throw new Exception("Addressables download failed");
         }
@@ -252,7 +255,7 @@ public class LoadingSceneController : MonoBehaviour
             sceneLoad.Completed += op =>
             {
                 if (op.Status != AsyncOperationStatus.Succeeded)
-                    Debug.LogException(op.Task.Exception);
+                    Debug.LogException(op.OperationException);
             };
         }
         catch (Exception ex)

@@ -73,8 +73,9 @@ public class PAnimationManager : MonoBehaviour
         PhoneAnimator.CrossFade("OpenAnimation", 0, 0, 0);
         StartCoroutine(FadeUnderlayIn());
 
-        // Waits for the length of the state current on this frame, which may still be the previous
-        // state, since the crossfade applies on the next animator update.
+        // The crossfade applies on the next animator update, so the new state's length is read a
+        // frame later.
+        yield return null;
         yield return new WaitForSeconds(PhoneAnimator.GetCurrentAnimatorStateInfo(0).length);
         isAnimating = false;
         // isPhoneOpen becomes true only after the wait, so input checks see the phone as closed
@@ -87,6 +88,7 @@ public class PAnimationManager : MonoBehaviour
         PhoneAnimator.CrossFade("CloseAnimation", 0, 0, 0);
         StartCoroutine(FadeUnderlayOut());
 
+        yield return null;
         yield return new WaitForSeconds(PhoneAnimator.GetCurrentAnimatorStateInfo(0).length);
         isAnimating = false;
         isPhoneOpen = false;

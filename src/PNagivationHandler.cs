@@ -49,8 +49,9 @@ public class PNagivationHandler : MonoBehaviour
             }
         }
 
-        // Handle mouse input for testing in the editor
-        if (Input.GetMouseButtonDown(0))
+        // Handle mouse input for testing in the editor; a touch is also reported as the mouse, so
+        // the mouse is read only when there is no touch.
+        else if (Input.GetMouseButtonDown(0))
         {
             startTouchPos = Input.mousePosition;
         }

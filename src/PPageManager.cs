@@ -122,7 +122,7 @@ public class PPageManager : MonoBehaviour
         }
 
         // A matching child count means the icons from an earlier build are reused and just
-        // refreshed; otherwise new icons are added on top of the existing children.
+        // refreshed; otherwise the existing children are removed and new icons are added.
         if (StaticBottomAppsParent.transform.childCount == AppPageStaticBottomAppsObj.Apps.Count)
         {
             for (var i = 0; i < AppPageStaticBottomAppsObj.Apps.Count; i++)
@@ -133,6 +133,11 @@ public class PPageManager : MonoBehaviour
         }
         else
         {
+            for (var i = StaticBottomAppsParent.transform.childCount - 1; i >= 0; i--)
+            {
+                DestroyImmediate(StaticBottomAppsParent.transform.GetChild(i).gameObject);
+            }
+
             foreach (var app in AppPageStaticBottomAppsObj.Apps)
             {
                 var child = Instantiate(AppIconPrefab, StaticBottomAppsParent.transform);
@@ -157,9 +162,12 @@ public class PPageManager : MonoBehaviour
         }
 
         // Destroy only takes effect at the end of the frame, but the editor path runs from
-        // OnValidate, outside a frame, so it has to use DestroyImmediate.
-        foreach (Transform child in DotsParent.transform)
+        // OnValidate, outside a frame, so it has to use DestroyImmediate. In play mode the doomed
+        // children are detached below, so Awake does not count them among the new dots.
+        // Walked backwards, because DestroyImmediate removes the child from the list at once.
+        for (var i = DotsParent.transform.childCount - 1; i >= 0; i--)
         {
+            var child = DotsParent.transform.GetChild(i);
             if (Application.isPlaying)
             {
                 Destroy(child.gameObject);
@@ -170,8 +178,9 @@ public class PPageManager : MonoBehaviour
             }
         }
 
-        foreach (Transform child in PagesParent.transform)
+        for (var i = PagesParent.transform.childCount - 1; i >= 0; i--)
         {
+            var child = PagesParent.transform.GetChild(i);
             if (Application.isPlaying)
             {
                 Destroy(child.gameObject);
@@ -181,7 +190,8 @@ public class PPageManager : MonoBehaviour
                 DestroyImmediate(child.gameObject);
             }
         }
-
+        DotsParent.transform.DetachChildren();
+        PagesParent.transform.DetachChildren();
 
         DotsMgrs.Clear();
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "PartialSpriteScrObj", menuName = "Scriptable Objects/PartialSpriteScrObj")]
@@ -42,8 +44,10 @@ public class PartialSpriteScrObj : ScriptableObject
         RebuildDictionary(true);
 
         Debug.Log($"Rebuilt dictionary from AllStates. Number of states: {States.Count}");
+#if UNITY_EDITOR
         EditorUtility.SetDirty(this);
         AssetDatabase.SaveAssets();
+#endif
     }
 
     /// <summary>
@@ -52,9 +56,10 @@ public class PartialSpriteScrObj : ScriptableObject
     public void RebuildDictionary(bool force = false)
     {
         // Without force, the dictionary is rebuilt only when it is missing or empty; force
-        // rebuilds even when AllStates is null.
+        // rebuilds even when AllStates is null. A state without a name is left out, and of states
+        // that share a name the first one is kept, as TryAddState keeps an existing one.
         if ((AllStates != null && (States == null || States.Count == 0)) || force)
-            States = AllStates.ToDictionary(x => x.StateName, x => x);
+            States = AllStates.Where(x => x.StateName != null).DistinctBy(x => x.StateName).ToDictionary(x => x.StateName, x => x);
     }
 
     /// <summary>

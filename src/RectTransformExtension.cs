@@ -14,15 +14,14 @@ public static class RectTransformExtension
         float refW, refH;
 
         Canvas canvas = rt.GetComponentInParent<Canvas>();
-        if (canvas == null)
+        if (canvas == null || canvas.GetComponent<CanvasScaler>() == null)
         {
-            // Fallback if no Canvas found
+            // Fallback if no Canvas or no CanvasScaler found: canvas units are then screen pixels
             refW = Screen.width;
             refH = Screen.height;
         }
         else
         {
-            // A Canvas without a CanvasScaler makes scaler null here.
             CanvasScaler scaler = canvas.GetComponent<CanvasScaler>();
             refW = scaler.referenceResolution.x;
             refH = scaler.referenceResolution.y;

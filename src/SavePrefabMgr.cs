@@ -1,3 +1,4 @@
+using System.Globalization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -22,7 +23,7 @@ public class SavePrefabMgr : MonoBehaviour
     {
         this.NameText.text = info.SaveName;
         // The date is shown in a fixed 24-hour format, for example 2024/03/05 14:07:09.
-        this.DateText.text = info.SaveDateTime.ToString("yyyy/MM/dd HH:mm:ss");
+        this.DateText.text = info.SaveDateTime.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
         this.SaveGUID = info.GUID;
     }
 
@@ -58,7 +59,7 @@ public class SavePrefabMgr : MonoBehaviour
             {
                 if (op.Status != UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded)
                 {
-                    Debug.LogException(op.Task.Exception);
+                    Debug.LogException(op.OperationException);
                 }
             };
         }

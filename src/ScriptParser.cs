@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -33,10 +34,11 @@ public class ScriptParser
         foreach (var token in SplitArgs(rawArgs))
         {
             // Order matters: "3" becomes an int, "3.5" a float, "true" a bool, and anything else a
-            // string without its outer quotes.
-            if (int.TryParse(token, out int i))
+            // string without its outer quotes. Numbers are read with a dot for decimals on every
+            // device.
+            if (int.TryParse(token, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i))
                 argList.Add(i);
-            else if (float.TryParse(token, out float f))
+            else if (float.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
                 argList.Add(f);
             else if (bool.TryParse(token, out bool b))
                 argList.Add(b);

@@ -183,6 +183,7 @@ public class StoryManager : MonoBehaviour
         if (scriptDef == null)
         {
             Debug.LogError($"Startup script '{gameState.CurrentScript}' not found!");
+            os!.HideLoadingOverlay();
             yield break;
         }
         var scriptText = scriptDef.scriptAsset!.text;

@@ -79,8 +79,8 @@ public class TextGlitchScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Walks each character index TMP counts, maps the character at that index in originalText
-    /// through ReplaceWithSimilarChar and stores the result back. Assigning the text and forcing a
+    /// Walks each character TMP counts, maps the character at its index in originalText, which
+    /// steps over rich-text tags, through ReplaceWithSimilarChar and stores the result back. Assigning the text and forcing a
     /// mesh rebuild after each character also clears any jitter and colors left by
     /// ApplyGlitchEffect.
     /// </summary>
@@ -90,9 +90,10 @@ public class TextGlitchScript : MonoBehaviour
 
         for (int i = 0; i < info.characterCount; i++)
         {
-            var c = originalText[i];
+            var index = info.characterInfo[i].index;
+            var c = originalText[index];
             var newChar = ReplaceWithSimilarChar(c);
-            originalText = ReplaceCharInString(originalText, i, newChar);
+            originalText = ReplaceCharInString(originalText, index, newChar);
             textComponent.text = originalText;
             textComponent.ForceMeshUpdate();
 
@@ -107,9 +108,6 @@ public class TextGlitchScript : MonoBehaviour
     {
         var info = textComponent.textInfo;
         textComponent.ForceMeshUpdate();
-        // These arrays are edited in place and then handed to the mesh at the end of the method.
-        var vertices = info.meshInfo[0].vertices;
-        var colours = info.meshInfo[0].colors32;
 
         for (int i = 0; i < info.characterCount; i++)
         {
@@ -121,6 +119,11 @@ public class TextGlitchScript : MonoBehaviour
             // Invisible characters such as spaces have no quad to move.
             if (!charInfo.isVisible)
                 continue;
+
+            // A glyph from a fallback font lies in that font's sub-mesh. These arrays are edited in
+            // place and then handed to the meshes at the end of the method.
+            var vertices = info.meshInfo[charInfo.materialReferenceIndex].vertices;
+            var colours = info.meshInfo[charInfo.materialReferenceIndex].colors32;
 
             // Randomly jitter the letters
             for (int j = 0; j < 4; j++)
@@ -134,12 +137,14 @@ public class TextGlitchScript : MonoBehaviour
                 colours[charInfo.vertexIndex + j] = randomColor;
         }
 
-        // Update the mesh
-        textComponent.mesh.vertices = vertices;
-        textComponent.mesh.colors32 = colours;
-        // Pushes the edited mesh to the canvas renderer so the change shows without another text
-        // rebuild.
-        textComponent.canvasRenderer.SetMesh(textComponent.mesh);
+        // Update the meshes, and push each to its renderer so the change shows without another
+        // text rebuild.
+        for (int i = 0; i < info.meshInfo.Length; i++)
+        {
+            info.meshInfo[i].mesh.vertices = info.meshInfo[i].vertices;
+            info.meshInfo[i].mesh.colors32 = info.meshInfo[i].colors32;
+            textComponent.UpdateGeometry(info.meshInfo[i].mesh, i);
+        }
     }
 
     /// <summary>

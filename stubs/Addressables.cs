@@ -28,6 +28,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsDone { get; private set; }
         public AsyncOperationStatus Status { get; private set; }
+        public Exception OperationException { get; private set; }
+        /// <summary>Completes with the result, failed or not, as Unity's does; the error is in OperationException.</summary>
         public Task Task => TaskCore;
         private protected virtual Task TaskCore => tcs.Task;
 
@@ -46,14 +48,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
             IsDone = true;
             Status = error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
-            Finish(error);
+            OperationException = error;
+            Finish();
             Fire();
         }
 
-        private protected virtual void Finish(Exception error)
-        {
-            if (error == null) tcs.SetResult(); else tcs.SetException(error);
-        }
+        private protected virtual void Finish() => tcs.SetResult();
 
         private protected virtual void Fire() => Engine.Guard(() => completed?.Invoke(this));
     }
@@ -73,10 +73,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             remove => completed -= value;
         }
 
-        private protected override void Finish(Exception error)
-        {
-            if (error == null) tcs.SetResult(Result); else tcs.SetException(error);
-        }
+        private protected override void Finish() => tcs.SetResult(Result);
 
         private protected override void Fire()
         {
@@ -149,6 +146,9 @@ namespace UnityEngine.AddressableAssets
         }
 
         internal static void Reset() => pending.Clear();
+
+        /// <summary>Nothing is held between frames here, so a release only ends the handle's use.</summary>
+        public static void Release(AsyncOperationHandle handle) { }
 
         public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single, bool activateOnLoad = true, int priority = 100)
         {

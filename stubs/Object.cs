@@ -24,7 +24,12 @@ namespace UnityEngine
         public override string ToString() => $"{name} ({GetType().Name})";
 
         /// <summary>Takes effect at the end of the frame, or after t seconds.</summary>
-        public static void Destroy(Object obj, float t = 0) => Engine.ScheduleDestroy(obj, t);
+        /// <summary>Refused in edit mode, as in Unity, where only DestroyImmediate works.</summary>
+        public static void Destroy(Object obj, float t = 0)
+        {
+            if (Application.isPlaying) Engine.ScheduleDestroy(obj, t);
+            else Debug.LogError("Destroy may not be called from edit mode! Use DestroyImmediate instead.");
+        }
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
@@ -151,6 +156,10 @@ namespace UnityEngine
             if (m_Parent == null) return;
             m_Parent.children.Remove(this);
             m_Parent.children.Insert(Mathf.Clamp(index, 0, m_Parent.children.Count), this);
+        }
+        public void DetachChildren()
+        {
+            foreach (var c in children.ToList()) c.SetParent(null);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);

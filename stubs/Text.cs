@@ -21,7 +21,7 @@ namespace TMPro
     {
         public char character;
         public bool isVisible;
-        public int vertexIndex, materialReferenceIndex;
+        public int index, vertexIndex, materialReferenceIndex;
     }
 
     public struct TMP_MeshInfo
@@ -71,7 +71,7 @@ namespace TMPro
             for (int i = 0; i < s.Length; i++)
             {
                 bool visible = !char.IsWhiteSpace(s[i]) && i < m_maxVisibleCharacters;
-                chars[i] = new TMP_CharacterInfo { character = s[i], isVisible = visible, vertexIndex = verts.Count };
+                chars[i] = new TMP_CharacterInfo { character = s[i], isVisible = visible, index = i, vertexIndex = verts.Count };
                 if (!visible) continue;
                 float l = (i - s.Length / 2f) * Glyph, h = Glyph / 2;
                 verts.AddRange(new[] { new Vector3(l, -h), new Vector3(l, h), new Vector3(l + Glyph, h), new Vector3(l + Glyph, -h) });

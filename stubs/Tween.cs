@@ -60,6 +60,7 @@ namespace DG.Tweening
         {
             foreach (var tween in tweens.ToList())
             {
+                if (!tweens.Contains(tween)) continue;
                 if (tween.target is not null && tween.target == null) { tweens.Remove(tween); continue; }
                 if (!tween.started) { tween.started = true; tween.begin(); }
                 tween.elapsed += deltaTime;
@@ -72,6 +73,13 @@ namespace DG.Tweening
         }
 
         internal static void Clear() => tweens.Clear();
+        internal static void Kill(Tween tween) => tweens.Remove(tween);
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Stops the tween where it is, without its callback.</summary>
+        public static void Kill(this Tween t, bool complete = false) => DOTween.Kill(t);
     }
 
     public static class TweenSettingsExtensions

@@ -36,6 +36,19 @@ public class EffectsTests : GameTest
     }
 
     [Fact]
+    public void StatesSharingANameOrWithoutOneLeaveTheFirstOfEachName()
+    {
+        var states = Engine.LoadAsset<PartialSpriteScrObj>("Shared", s => Player.Build.Set(s, "AllStates", new List<PartialSpriteState>
+        {
+            new() { StateName = "day", ActiveSpriteKeys = new[] { "a.png" } },
+            new() { StateName = "day", ActiveSpriteKeys = new[] { "b.png" } },
+            new() { ActiveSpriteKeys = new string[0] },
+        }));
+        Assert.Equal(new[] { "day" }, states.GetAllkeys());
+        Assert.Equal(new[] { "a.png" }, states.GetState("day").ActiveSpriteKeys);
+    }
+
+    [Fact]
     public void StatesAreAddedUpdatedQueriedAndRendered()
     {
         MainGame();
@@ -69,6 +82,10 @@ public class EffectsTests : GameTest
         {
             Do("call Hana PartialSpriteManager.RenderPreview \"Hana/body.png\"");
             Assert.Contains("render 200x400 [body at (25,75) 150x325]", Screen());
+            // Without a CanvasScaler the canvas units are screen pixels.
+            UnityEngine.Object.DestroyImmediate(Find<UnityEngine.UI.CanvasScaler>());
+            Do("call Hana PartialSpriteManager.RenderPreview \"Hana/body.png\"");
+            Assert.Contains("render 400x800 [body at (50,150) 300x650]", Screen());
         }
         finally { UnityEngine.Screen.width = 1920; UnityEngine.Screen.height = 1080; }
     }
@@ -103,12 +120,11 @@ public class EffectsTests : GameTest
     [Fact]
     public void TheLoadingTextGlitchesItsGlyphsAndLetters()
     {
-        File.WriteAllBytes(Path.Combine(Data, "save.dat"), MessagePack.MessagePackSerializer.Serialize(new GameState { CurrentScript = "missing" }));
         Start(Options("MainGame"));
         Until("LoadingDialogue: text");
         var first = Screen().Split("LoadingDialogue: ")[1].Split('\n')[0];
-        Until(() => Logged().Contains("[Error] Startup script 'missing' not found!"));
-        Do("wait 1");
+        // A short interval lets the letters change while the overlay is still up.
+        Do("set LoadingDialogue TextGlitchScript.glitchInterval 0.001", "frames 15");
         var second = Screen().Split("LoadingDialogue: ")[1].Split('\n')[0];
         Assert.NotEqual(first, second);
         Assert.DoesNotContain("text \"Nobody wants something defective.\"", second);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -55,6 +56,22 @@ public abstract class GameTest : IDisposable
             return Logged().Contains("Running:") && !screen.Contains("LoadingScreenRoot");
         });
     }
+
+    /// <summary>Makes a change and runs the component's OnValidate outside play mode, as the editor's inspector does.</summary>
+    protected static void EditMode(Component component, Action change)
+    {
+        var playing = typeof(Application).GetProperty("isPlaying");
+        playing.SetValue(null, false);
+        try
+        {
+            change();
+            component.GetType().GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(component, null);
+        }
+        finally { playing.SetValue(null, true); }
+    }
+
+    protected static T Field<T>(object target, string name) =>
+        (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 
     protected string Do(params string[] commands) => string.Concat(commands.Select(Commands.Execute));
 

@@ -59,6 +59,9 @@ public class HomeTests : GameTest
         Do("wait 1");
         Assert.Contains("Phase: text \"Error loading game data.\"", Screen());
         Assert.StartsWith("== Loading", Screen());
+        Do("scene HomeScreen");
+        Until("Background: raw image HomeScreen_Ready");
+        Assert.Contains("StartBtn", Screen());
     }
 
     [Fact]
@@ -148,6 +151,10 @@ public class HomeTests : GameTest
         Assert.Contains("Gallery: alpha 1\n", Screen());
         Do("click GalleryCloseBtn", "wait 0.6");
         Assert.DoesNotContain("Gallery:", Screen());
+        var gallery = Find<GalleryManager>();
+        EditMode(gallery, () => Field<List<Sprite>>(gallery, "Images").RemoveAt(2));
+        Do("click GalleryBtn", "wait 0.6");
+        Assert.Contains("GalleryContent\n      Image_0: image CG_Rain\n      Image_1: image CG_Window\n    GalleryCloseBtn", Screen());
     }
 
     [Fact]

@@ -1,4 +1,7 @@
 using System.IO;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J14 to J16: the in-game phone in the main scene.</summary>
@@ -57,6 +60,30 @@ public class PhoneTests : GameTest
         Assert.StartsWith("Dot(Clone): image dot_big ", Dots);
         Do("click BackButton", "wait 1.2");
         Assert.Contains("state CloseAnimation", Screen());
+    }
+
+    [Fact]
+    public void PagesDotsAndIconsFollowAChangedCountInTheEditorAndAtPlayStart()
+    {
+        MainGame();
+        Do("click PhoneButton", "wait 1.2");
+        var pager = Find<PPageManager>();
+        var pages = Field<PagesObj>(pager, "PagesContainer").PagesItems;
+        EditMode(pager, () =>
+        {
+            pages.RemoveAt(2);
+            Field<PageItemsObj>(pager, "AppPageStaticBottomAppsObj").Apps.RemoveAt(1);
+        });
+        var screen = Screen().Split("        Pager\n")[1].Split("NavBar")[0];
+        Assert.Equal(2, Regex.Matches(screen, "Page\\(Clone\\)").Count);
+        Assert.Equal("Dot(Clone): image dot_big Dot(Clone): image dot_small", Dots);
+        Assert.EndsWith("BottomApps\n            AppIcon(Clone): image icon_Phone, button\n        ", screen);
+
+        // A pager whose saved dots no longer match its pages rebuilds them when it wakes.
+        pages.RemoveAt(1);
+        var copy = Object.Instantiate(pager.gameObject, pager.transform.parent);
+        Do("frames 1");
+        Assert.Equal("dot_big", Assert.Single(copy.GetComponentsInChildren<PPageDotPrefabMgr>()).GetComponent<Image>().sprite.name);
     }
 
     [Fact]

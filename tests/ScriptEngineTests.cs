@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -41,6 +42,16 @@ public class ScriptEngineTests
         parser.ExecuteScript(new[] { "Say(\"Hana\", \"I (think) so.\") Say(\"\", \"unused\")", "Say(\"\", \"\\\"Hi!\\\" she said, \\\"bye\\\"\")", "Wait(\"rain\")" });
         Assert.Equal(new object[] { "Hana", "I (think) so.", "", "\"Hi!\" she said, \"bye\"", "rain", 2f }, target.Calls);
         Assert.Throws<ArgumentException>(() => parser.ExecuteLine("Mix(3)"));
+    }
+
+    [Fact]
+    public void NumbersReadTheSameOnADeviceWithCommaDecimals()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { parser.ExecuteLine("Mix(-3, 2.5, false)"); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(new object[] { -3, 2.5f, false }, target.Calls);
     }
 
     [Fact]
