@@ -80,9 +80,9 @@ public class TextGlitchScript : MonoBehaviour
 
     /// <summary>
     /// Walks each character TMP counts, maps the character at its index in originalText, which
-    /// steps over rich-text tags, through ReplaceWithSimilarChar and stores the result back. Assigning the text and forcing a
-    /// mesh rebuild after each character also clears any jitter and colors left by
-    /// ApplyGlitchEffect.
+    /// steps over rich-text tags, through ReplaceWithSimilarChar and stores the result back.
+    /// Assigning the text and forcing a mesh rebuild after each character also clears any jitter
+    /// and colors left by ApplyGlitchEffect.
     /// </summary>
     void ReplaceChars()
     {
