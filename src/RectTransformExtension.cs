@@ -14,7 +14,8 @@ public static class RectTransformExtension
         float refW, refH;
 
         Canvas canvas = rt.GetComponentInParent<Canvas>();
-        if (canvas == null || canvas.GetComponent<CanvasScaler>() == null)
+        CanvasScaler scaler = canvas == null ? null : canvas.GetComponent<CanvasScaler>();
+        if (scaler == null)
         {
             // Fallback if no Canvas or no CanvasScaler found: canvas units are then screen pixels
             refW = Screen.width;
@@ -22,7 +23,6 @@ public static class RectTransformExtension
         }
         else
         {
-            CanvasScaler scaler = canvas.GetComponent<CanvasScaler>();
             refW = scaler.referenceResolution.x;
             refH = scaler.referenceResolution.y;
         }

@@ -23,8 +23,8 @@ namespace UnityEngine
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
         public override string ToString() => $"{name} ({GetType().Name})";
 
-        /// <summary>Takes effect at the end of the frame, or after t seconds.</summary>
-        /// <summary>Refused in edit mode, as in Unity, where only DestroyImmediate works.</summary>
+        /// <summary>Takes effect at the end of the frame, or after t seconds; refused in edit mode, as in Unity,
+        /// where only DestroyImmediate works.</summary>
         public static void Destroy(Object obj, float t = 0)
         {
             if (Application.isPlaying) Engine.ScheduleDestroy(obj, t);

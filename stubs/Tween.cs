@@ -18,7 +18,7 @@ namespace DG.Tweening
         public TweenCallback onComplete;
         internal Ease ease = Ease.OutQuad;
         internal float duration, elapsed;
-        internal bool started;
+        internal bool started, killed;
         internal UnityEngine.Object target;
         internal Action begin;
         internal Action<float> apply;
@@ -60,7 +60,7 @@ namespace DG.Tweening
         {
             foreach (var tween in tweens.ToList())
             {
-                if (!tweens.Contains(tween)) continue;
+                if (tween.killed) continue;
                 if (tween.target is not null && tween.target == null) { tweens.Remove(tween); continue; }
                 if (!tween.started) { tween.started = true; tween.begin(); }
                 tween.elapsed += deltaTime;
@@ -73,7 +73,11 @@ namespace DG.Tweening
         }
 
         internal static void Clear() => tweens.Clear();
-        internal static void Kill(Tween tween) => tweens.Remove(tween);
+        internal static void Kill(Tween tween)
+        {
+            tween.killed = true;
+            tweens.Remove(tween);
+        }
     }
 
     public static class TweenExtensions
