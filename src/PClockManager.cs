@@ -40,7 +40,7 @@ public class PClockManager : MonoBehaviour
         var hours = timeInSeconds / SECONDS_IN_HOUR;
         // Seconds left after the whole hours, divided into minutes; for example, 3,725 gives
         // 01:02.
-        var minutes = timeInSeconds % SECONDS_IN_HOUR / 60;
+        var minutes = timeInSeconds % SECONDS_IN_HOUR / SECONDS_IN_MINUTE;
 
         TopClockText.text = $"{hours:00}:{minutes:00}";
         LockScreenClockText.text = $"{hours:00}:{minutes:00}";
