@@ -266,7 +266,7 @@ public class GameFunctions
 
         // Lower sibling index draws first, so this character ends up behind the others under the
         // same parent.
-        CharGameObj.GetComponent<RectTransform>().transform.SetAsFirstSibling();
+        CharGameObj.GetComponent<RectTransform>().SetAsFirstSibling();
     }
 
     [Preserve]
@@ -282,7 +282,7 @@ public class GameFunctions
         }
 
         // Last sibling draws on top of the others under the same parent.
-        CharGameObj.GetComponent<RectTransform>().transform.SetAsLastSibling();
+        CharGameObj.GetComponent<RectTransform>().SetAsLastSibling();
     }
 
     [Preserve]
@@ -297,7 +297,7 @@ public class GameFunctions
             return;
         }
 
-        CharGameObj.GetComponent<RectTransform>().transform.SetSiblingIndex(index);
+        CharGameObj.GetComponent<RectTransform>().SetSiblingIndex(index);
     }
 
     [Preserve]
@@ -346,7 +346,7 @@ public class GameFunctions
 
         // Scale always tweens over a fixed 0.5 seconds, and z is set to 0 by the two-argument
         // Vector3.
-        CharGameObj.GetComponent<RectTransform>().transform.DOScale(new Vector3(x, y), 0.5f);
+        CharGameObj.GetComponent<RectTransform>().DOScale(new Vector3(x, y), 0.5f);
     }
 
     [Preserve]
@@ -362,7 +362,7 @@ public class GameFunctions
         }
 
         // The move is in local space relative to the parent, and z becomes 0.
-        CharGameObj.GetComponent<RectTransform>().transform.DOLocalMove(new Vector3(x, y), duration);
+        CharGameObj.GetComponent<RectTransform>().DOLocalMove(new Vector3(x, y), duration);
     }
     #endregion
 
