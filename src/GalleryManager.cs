@@ -57,16 +57,16 @@ public class GalleryManager : MonoBehaviour
             for (int i = 0; i < Images.Count; i++)
             {
                 // Create a new GameObject with the required components
-                GameObject tmp = new GameObject(string.Format("Image_{0}", i), typeof(RectTransform), typeof(Image));
+                GameObject imageObject = new GameObject(string.Format("Image_{0}", i), typeof(RectTransform), typeof(Image));
 
                 // Set the parent to galleryContentRootGameObject
-                tmp.transform.SetParent(galleryContentRootGameObject.transform, false);
+                imageObject.transform.SetParent(galleryContentRootGameObject.transform, false);
 
                 // Assign the sprite to the Image component
-                var imgComponent = tmp.GetComponent<Image>();
+                var imgComponent = imageObject.GetComponent<Image>();
                 imgComponent.sprite = Images[i];
                 imgComponent.preserveAspect = true;
-                ImageObjects.Add(tmp);
+                ImageObjects.Add(imageObject);
             }
         }
         

@@ -171,11 +171,11 @@ public class HomeScreenManager : MonoBehaviour
             this.LoadingBarRootGameObject.SetActive(true);
             this.LoadingSliderCanvasGroup.alpha = 1f;
             this.LoadingSlider.value = 1f;
-            var T = GameManager.instance.LoadGameDataAsync();
+            var loadTask = GameManager.instance.LoadGameDataAsync();
            
             // The task is polled once per frame so the coroutine can wait on async code without
             // blocking.
-            while (T.IsCompleted == false)
+            while (loadTask.IsCompleted == false)
             {
                 yield return null;
 

@@ -161,14 +161,14 @@ public class StoryManager : MonoBehaviour
         // whatever state GameManager holds.
         if (!gm!.isLoaded)
         {
-            var T = gm.LoadGameDataAsync();
-            while (!T.IsCompleted)
+            var loadTask = gm.LoadGameDataAsync();
+            while (!loadTask.IsCompleted)
             {
                 yield return null;
             }
-            if (T.IsFaulted)
+            if (loadTask.IsFaulted)
             {
-                Debug.LogError($"Task failed: {T.Exception}");
+                Debug.LogError($"Task failed: {loadTask.Exception}");
             }
         }
         yield return null;
