@@ -26,7 +26,6 @@ public class ByteArrayToSprite : MonoBehaviour
         }
 
         // Convert Texture2D to Sprite
-        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-        return sprite;
+        return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }
 }

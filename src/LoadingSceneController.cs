@@ -161,13 +161,12 @@ public class LoadingSceneController : MonoBehaviour
 
             var status = dl.GetDownloadStatus();
 
-            long downloaded = status.DownloadedBytes;
             // The ratio is squeezed into 0.01..0.98. For example, 50 of 100 MB gives Lerp(0.01,
             // 0.98, 0.5) = 0.495, so a started download never reads 0, which keeps the bar
             // visible, and it never shows 100% before completion.
             CurrentProgress.Percent01 = Mathf.Lerp(0.01f, 0.98f, ((float)status.DownloadedBytes) / status.TotalBytes);
             CurrentProgress.TotalBytes = status.TotalBytes;
-            CurrentProgress.DownloadedBytes = downloaded;
+            CurrentProgress.DownloadedBytes = status.DownloadedBytes;
             OnProgress(CurrentProgress);
 
             await Task.Yield();
@@ -201,7 +200,7 @@ public class LoadingSceneController : MonoBehaviour
 
         if (!success)
         {
-            CurrentProgress.LargeTitleText = $"Loading failed.";
+            CurrentProgress.LargeTitleText = "Loading failed.";
             CurrentProgress.Phase = "Error loading game data.";
             OnProgress(CurrentProgress);
         }
@@ -260,7 +259,7 @@ public class LoadingSceneController : MonoBehaviour
         }
         catch (Exception ex)
         {
-            Debug.LogError($"Failed to initialize loading screen.");
+            Debug.LogError("Failed to initialize loading screen.");
             Debug.LogException(ex);
         }
     }

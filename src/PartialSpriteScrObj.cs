@@ -158,13 +158,11 @@ public class PartialSpriteScrObj : ScriptableObject
     /// <param name="stateKeys">State elements keys</param>
     public bool TryAddState(string stateName, params string[] stateKeys)
     {
-        var tempState = new PartialSpriteState
+        return TryAddState(new PartialSpriteState
         {
             StateName = stateName,
             ActiveSpriteKeys = stateKeys
-        };
-
-        return TryAddState(tempState);
+        });
     }
 }
 
