@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J17 to J21: partial sprites, bytes to sprite, text effects, post-processing and message boxes.</summary>
+/// <summary>Partial sprites, bytes to sprite, text effects, post-processing and message boxes.</summary>
 public class EffectsTests : GameTest
 {
     const string Room = "Assets/Art/Room/Room.asset", RoomParts = "Assets/Art/Room/RoomParts.asset";

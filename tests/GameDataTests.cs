@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J2: the game data that GameManager loads and saves with MessagePack.</summary>
+/// <summary>The game data that GameManager loads and saves with MessagePack.</summary>
 public class GameDataTests : GameTest
 {
     bool Load(string path = null)

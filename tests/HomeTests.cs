@@ -9,7 +9,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1 and J3 to J6: the start-up screen, the home menu, the version message, the gallery and the save list.</summary>
+/// <summary>The start-up screen, the home menu, the version message, the gallery and the save list.</summary>
 public class HomeTests : GameTest
 {
     void SaveState(string file, int line) =>

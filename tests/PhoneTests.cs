@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J14 to J16: the in-game phone in the main scene.</summary>
+/// <summary>The in-game phone in the main scene.</summary>
 public class PhoneTests : GameTest
 {
     const string Alert = "PopupAlert(Clone): image none\n      AlertText: text \"";

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
-/// <summary>J22: ScriptParser over CommandInvoker.</summary>
+/// <summary>ScriptParser over CommandInvoker.</summary>
 public class ScriptEngineTests
 {
     class Commands

@@ -2,7 +2,7 @@ using System.IO;
 using Player;
 using Xunit;
 
-/// <summary>J1 and J23: the game's start and the file test scene.</summary>
+/// <summary>The game's start and the file test scene.</summary>
 public class StartTests : GameTest
 {
     [Fact]

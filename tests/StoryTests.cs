@@ -4,7 +4,7 @@ using MessagePack;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J7 to J13: the story in the main scene, from each test's own startup script.</summary>
+/// <summary>The story in the main scene, from each test's own startup script.</summary>
 public class StoryTests : GameTest
 {
     string Dialogue => Screen().Split("DialogueText: text \"")[1].Split('"')[0];
